@@ -33,7 +33,7 @@ namespace MaskAttack.Core.MVVM
             private set
             {
                 m_CurrentWinnerText = value;
-                OnPropertyChanged();
+                OnPropertyChanged("CurrentWinnerText");
             }
         }
          /// <summary>
@@ -48,7 +48,7 @@ namespace MaskAttack.Core.MVVM
             // recent winner id.
             m_GameplayService.PlayerIdWinner.Subscribe(winnerId =>
             {
-                CurrentWinnerText = $"Player {winnerId} Wins!";
+                CurrentWinnerText = $"Player {winnerId + 1} Wins!";
             }).AddTo(this);
         }
 

@@ -2,6 +2,7 @@ using DG.Tweening;
 using MaskAttack.Core.Model;
 using MaskAttack.Core.Services;
 using NaughtyAttributes;
+using UniRx;
 using UnityEngine;
 using UnityWeld.Binding;
 using Zenject;
@@ -18,6 +19,7 @@ namespace MaskAttack.Core.MVVM
     {
         #region Dependencies
         [Inject] private INavigationService m_NavigationService;
+        [Inject] private IGameplayService m_GameplayService;
         #endregion
 
         #region Fields
@@ -36,6 +38,8 @@ namespace MaskAttack.Core.MVVM
             // Runs once at Start; players that join later get no element here.
             foreach (LocalPlayerInfo player in m_LocalPlayerService.Players)
                 SpawnForPlayer( player);
+            // Each punch sends the hit character's lives to the panels.
+            m_GameplayService.OnCharacterGotPunch.Subscribe(character => UpdateLives(character)).AddTo(this);
         }
         private void Update(){
              // Keyboard shortcut that forces GameOver without a winner being set.
@@ -60,6 +64,19 @@ namespace MaskAttack.Core.MVVM
 
 
 
+
+        /// <summary>
+        /// Only characters with a PlayerService have a panel; only the panel with that PlayerId
+        /// applies the lives.
+        /// </summary>
+        private void UpdateLives(Character character)
+        {
+            MaskAttack.Services.PlayerService playerService = character.GetComponent<MaskAttack.Services.PlayerService>();
+            if (playerService == null)
+                return;
+            foreach (PlayerInGameUIElement element in m_PlayerUiParent.GetComponentsInChildren<PlayerInGameUIElement>())
+                element.SetLivesByPlayerId(playerService.PlayerId, character.m_Life);
+        }
 
         private void OnGameOverScreen()
         {

@@ -1,5 +1,5 @@
 using System;
-using MaskAttack.Managers;
+using MaskAttack.Core.Manager;
 using ProjectTemplate;
 using UnityEngine;
 using UnityEngine.Events;
