@@ -219,7 +219,7 @@ namespace Zenject
         public T InstantiatePrefabForComponent<T>(Object prefab, Transform parent)
         {
             GameObject clone = InstantiatePrefab(prefab, parent);
-            T component = clone.GetComponentsInChildren<Component>(true).OfType<T>().FirstOrDefault();
+            T component = clone.GetComponentInChildren<T>(true);
             if (component == null)
                 throw new InvalidOperationException($"[Zenject] The prefab {prefab.name} has no {typeof(T).Name}");
             return component;
