@@ -55,7 +55,6 @@ namespace UnityEngine
         public void SetBool(int id, bool value) => m_Parameters[id] = value;
         public void SetInteger(int id, int value) => m_Parameters[id] = value;
         public bool GetBool(int id) => m_Parameters.TryGetValue(id, out object v) && (bool)v;
-        public int GetInteger(int id) => m_Parameters.TryGetValue(id, out object v) ? (int)v : 0;
         public float GetFloat(int id) => m_Parameters.TryGetValue(id, out object v) ? (float)v : 0f;
 
         /// <summary>Moves the float toward the value, damped over dampTime.</summary>

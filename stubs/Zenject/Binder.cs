@@ -15,7 +15,6 @@ namespace Zenject
         internal object Instance;
         internal bool HasInstance;
         internal bool IsSingle;
-        internal bool IsNonLazy;
         internal object[] Arguments = Array.Empty<object>();
 
         internal Binder(IEnumerable<Type> contracts, Type concrete)
@@ -49,21 +48,9 @@ namespace Zenject
             return this;
         }
 
-        public Binder AsTransient()
-        {
-            IsSingle = false;
-            return this;
-        }
-
         public Binder WithArguments(params object[] arguments)
         {
             Arguments = arguments ?? Array.Empty<object>();
-            return this;
-        }
-
-        public Binder NonLazy()
-        {
-            IsNonLazy = true;
             return this;
         }
     }

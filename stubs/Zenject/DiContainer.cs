@@ -95,12 +95,6 @@ namespace Zenject
             return result;
         }
 
-        internal void ResolveNonLazy()
-        {
-            foreach (Binder binder in m_Bindings.Where(b => b.IsNonLazy).ToList())
-                GetInstance(binder);
-        }
-
         /// <summary>Objects given by BindInstance or FromInstance (they are injected by the SceneContext).</summary>
         internal IEnumerable<object> BoundInstances => m_Bindings.Where(b => b.HasInstance).Select(b => b.Instance).ToList();
 

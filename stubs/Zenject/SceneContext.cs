@@ -7,7 +7,7 @@ namespace Zenject
 {
     /// <summary>
     /// Must wake before the other scene objects. Awake: runs the installers, injects every scene
-    /// MonoBehaviour and bound instance, makes the NonLazy bindings. Start: Initialize.
+    /// MonoBehaviour and bound instance. Start: Initialize.
     /// Update: Tick. OnDestroy: Dispose.
     /// </summary>
     public class SceneContext : MonoBehaviour
@@ -36,7 +36,6 @@ namespace Zenject
                 if (instance != Container && injected.Add(instance))
                     Container.Inject(instance);
             }
-            Container.ResolveNonLazy();
         }
 
         private void Start()

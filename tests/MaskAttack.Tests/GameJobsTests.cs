@@ -161,7 +161,7 @@ namespace MaskAttack.Tests
             Assert.Equal(0, Game.Player(1).m_Life);
             Assert.Equal("Player 1 Wins!", ((GameOverScreen)game.Host.Tab.CurrentScreen).CurrentWinnerText);
             Assert.True(Game.Player(0).GetComponentInChildren<Animator>().GetBool(Animator.StringToHash("IsGameOver")));
-            Assert.True(Game.Player(0).GetComponentsInChildren<Transform>().Any(t => t.name == "Face_Player0"));
+            Assert.Contains(Game.Player(0).GetComponentsInChildren<Transform>(), t => t.name == "Face_Player0");
         }
 
         [Fact]
