@@ -3,6 +3,20 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
+using UnityEngine.InputSystem.Utilities;
+
+namespace UnityEngine.InputSystem.Utilities {
+    /// <summary>A read-only view of an array; a null array reads as an empty list.</summary>
+    public readonly struct ReadOnlyArray<T> : IReadOnlyList<T> {
+        private readonly T[] m_Array;
+        public ReadOnlyArray(T[] array) => m_Array = array;
+        public int Count => m_Array?.Length ?? 0;
+        public T this[int index] => m_Array[index];
+        public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)(m_Array ?? Array.Empty<T>())).GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+        public static implicit operator ReadOnlyArray<T>(T[] array) => new(array);
+    }
+}
 
 namespace UnityEngine.InputSystem {
     public enum InputActionType {
@@ -194,9 +208,9 @@ namespace UnityEngine.InputSystem {
         public IReadOnlyList<InputAction> actions => m_Actions;
         public bool enabled => m_Actions.Any(a => a.enabled);
 
-        /// <summary>Device filter: null lets every device through.</summary>
-        public IReadOnlyList<InputDevice> devices {
-            get => m_Devices;
+        /// <summary>Device filter: no value lets every device through; a list, even an empty one, only its devices.</summary>
+        public ReadOnlyArray<InputDevice>? devices {
+            get => m_Devices == null ? null : m_Devices;
             set => m_Devices = value?.ToArray();
         }
 

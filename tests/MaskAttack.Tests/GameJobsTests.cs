@@ -106,8 +106,11 @@ namespace MaskAttack.Tests
         {
             var game = new Game();
             Assert.False(game.Host.Music.isPlaying);
+            Assert.Empty(Object.FindObjectsOfType<BotService>());
 
-            game.StartMatch().Do("wait 30");
+            game.StartMatch();
+            Assert.All(Object.FindObjectsOfType<BotService>(), b => Assert.Equal(0f, b.transform.forward.y, 3));
+            game.Do("wait 30");
 
             Assert.Equal(new Vector3(-2, 0, 0), Game.Player(0).transform.position);
             Assert.Equal(new Vector3(2, 0, 0), Game.Player(1).transform.position);
@@ -212,6 +215,7 @@ namespace MaskAttack.Tests
         public void J10_GameOver_ReplayKeepsThePlayers_IntroMenuGoesBack()
         {
             var game = new Game().StartMatch();
+            Game.Player(1).m_Life = 0;
             game.Do("wait 10", "press Keyboard n", "wait 30");
             Assert.Equal("GameOverScreen", game.Screen);
             Assert.Equal("JOBIJOBA", ((GameOverScreen)game.Host.Tab.CurrentScreen).CurrentWinnerText);
@@ -220,6 +224,8 @@ namespace MaskAttack.Tests
             Assert.Equal("InGameScreen", game.Screen);
             Assert.Equal(2, Object.FindObjectsOfType<PlayerInGameUIElement>().Length);
             Assert.Equal(new Vector3(2, 0, 0), Game.Player(1).transform.position);
+            game.Do("wait 100");
+            Assert.Equal(1f, Game.Player(1).GetComponentInChildren<Animator>().speed);
 
             game.Do("press Keyboard n", "wait 30", "click OnIntroMenuButtonEvent", "wait 30");
             Assert.Equal("IntroScreen", game.Screen);

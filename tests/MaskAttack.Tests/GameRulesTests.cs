@@ -92,7 +92,7 @@ namespace MaskAttack.Tests
         }
 
         [Fact]
-        public void AnInputServiceReadsOnlyItsDevice_AndNothingWhileDisabled()
+        public void AnInputServiceReadsOnlyItsDevice_EveryDeviceWithoutOne_AndNothingWhileDisabled()
         {
             Engine.Reset();
             var keyboard = InputSystem.AddDevice<Keyboard>();
@@ -110,10 +110,16 @@ namespace MaskAttack.Tests
             gamepad.SetStick("leftStick", new Vector2(0.6f, 0.8f));
             Assert.Equal((1, new Vector2(0.6f, 0.8f)), (reds, input.Move.Value));
 
+            input.SetDevice(null);
+            gamepad.Release("buttonEast");
+            keyboard.Release("j");
+            keyboard.Press("j");
+            Assert.Equal(2, reds);
+
             input.SetEnabled(false);
             gamepad.Release("buttonEast");
             gamepad.Press("buttonEast");
-            Assert.Equal((1, Vector2.zero), (reds, input.Move.Value));
+            Assert.Equal((2, Vector2.zero), (reds, input.Move.Value));
         }
     }
 }

@@ -73,10 +73,6 @@ namespace ProjectTemplate
             // Kill with complete=true jumps a running transition to its end and fires its
             // OnComplete, so the previous LastScreen is destroyed before it is replaced below.
             DOTween.Kill(TweenId, true);
-            if(CurrentScreen != null)
-            {
-                LastScreen = CurrentScreen;
-            }
 
             // Instantiating through the container lets Zenject inject the screen's components.
             var screenGameObject = diContainer.InstantiatePrefab(prefab);
@@ -85,9 +81,14 @@ namespace ProjectTemplate
             if(screenViewModel == null)
             {
                 Debug.LogError("[BaseUIController.ActiveScreen] ScreenViewModel is missing on Screen Prefab Gameobject.");
-                // The instance that was just created stays in the scene without a parent, and
-                // LastScreen has already been moved forward.
+                // The instance that was just created is destroyed, and LastScreen is left as it was.
+                Destroy(screenGameObject);
                 return;
+            }
+
+            if(CurrentScreen != null)
+            {
+                LastScreen = CurrentScreen;
             }
 
             CurrentScreen = screenViewModel;

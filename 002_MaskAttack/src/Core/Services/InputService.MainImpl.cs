@@ -4,6 +4,7 @@ using MaskAttack.Core.Services;
 using UniRx;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.Utilities;
 using Zenject;
 
 namespace MaskAttack.Core.Services {
@@ -51,7 +52,7 @@ namespace MaskAttack.Core.Services {
             if (m_ActionMap != null) {
                 m_ActionMap.devices = m_Device != null
                     ? new InputDevice[] { m_Device }
-                    : null;
+                    : (ReadOnlyArray<InputDevice>?)null;
             }
         }
 
@@ -68,7 +69,7 @@ namespace MaskAttack.Core.Services {
             WireReactiveStreams();
             m_ActionMap.devices=m_Device != null
                 ? new InputDevice[] { m_Device }
-                : null;
+                : (ReadOnlyArray<InputDevice>?)null;
             if (m_Enabled)
                 m_ActionMap.Enable();
             else

@@ -43,7 +43,6 @@ namespace MaskAttack.Core.Spawner
         {
             // No DistinctUntilChanged here, so every InGame emission spawns another full batch.
             m_NavigationService.State.Subscribe(state => ManageState(state)).AddTo(this);
-            StartGame();
         }
         private void ManageState(NavigationState state)
         {
@@ -61,7 +60,8 @@ namespace MaskAttack.Core.Spawner
             for (int i = 0; i < numberToSpawn; i++) {
                 // insideUnitCircle gives x,y; used as the direction, y becomes forward z, so the
                 // bot faces a random way on the ground plane.
-                Quaternion randomRotation = Quaternion.LookRotation(Random.insideUnitCircle, Vector3.up);
+                Vector2 randomDirection = Random.insideUnitCircle;
+                Quaternion randomRotation = Quaternion.LookRotation(new Vector3(randomDirection.x, 0f, randomDirection.y), Vector3.up);
                 GameObject bot = Instantiate(objectToSpawn, getRandomPosition(),randomRotation);
                 // Bots get one life, so a single hit takes one out.
                 bot.GetComponent<Character>().m_Life = 1;

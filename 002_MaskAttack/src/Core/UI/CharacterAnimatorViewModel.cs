@@ -133,18 +133,18 @@ namespace MaskAttack.Core.UI
             // ON ENTER
             if (!m_WasInTeleport && inTeleport)
             {
-                if (m_EnableRootMotionForBaseActions)
+                if (m_EnableRootMotionForBaseActions && !m_IsGameOver)
                     m_AllowRootMotion = true;
             }
 
             if (!m_WasInFallingBack && inFallingBack)
             {
-                if (m_EnableRootMotionForBaseActions)
+                if (m_EnableRootMotionForBaseActions && !m_IsGameOver)
                     m_AllowRootMotion = true;
             }
 
             // ON EXIT
-            if (m_WasInTeleport && !inTeleport)
+            if (m_WasInTeleport && !inTeleport && !inFallingBack)
             {
                 // On leaving either state, root motion is switched off and the body may be snapped
                 // back to the set Y.
@@ -154,7 +154,7 @@ namespace MaskAttack.Core.UI
                     SnapYTo(m_SnapYValue);
             }
 
-            if (m_WasInFallingBack && !inFallingBack)
+            if (m_WasInFallingBack && !inFallingBack && !inTeleport)
             {
                 m_AllowRootMotion = false;
 
@@ -268,6 +268,7 @@ namespace MaskAttack.Core.UI
         /// </summary>
         public void ResetGame()
         {
+            CancelInvoke("InvokeSetSpeed");
             if (m_Animator != null)
                 m_Animator.speed = 1f;
             isdead = false;

@@ -36,6 +36,7 @@ namespace ProjectTemplate.ViewModels
             if (screenViewModel == null)
             {
                 Debug.LogError("[BaseMainScreenVM.ActiveScreen] ScreenViewModel is missing on Screen Prefab Gameobject.");
+                Destroy(screenGameobject);
                 return;
             }
             var rectTransform = screenViewModel.GetComponent<RectTransform>();
