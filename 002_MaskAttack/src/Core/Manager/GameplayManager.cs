@@ -116,11 +116,10 @@ namespace MaskAttack.Core.Manager
                 }
 
                 // Create an input service instance per player (NOT base PlayerService)
-                // Create an input service instance per player (NOT base PlayerService)
                 InputService_MainImpl inputService = _inputFactory.Create();
                 
                 
-                ((IInitializable)inputService).Initialize();
+                inputService.Initialize();
                 
                 ((IInputService)inputService).SetDevice(localPlayerInfo.PrimaryDevice);
                 ((IInputService)inputService).SetEnabled(true);
