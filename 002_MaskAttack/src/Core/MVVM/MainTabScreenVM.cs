@@ -27,7 +27,7 @@ namespace MaskAttack.Core.MVVM
 
         private bool m_IsInitialized = false;
         /// <summary>
-        /// Unique per instance so the initial hide tween can be found or killed by id without
+        /// Unique per instance so the initial show tween can be found or killed by id without
         /// touching other screens' tweens.
         /// </summary>
         private string TweenID = Guid.NewGuid().ToString();
@@ -36,9 +36,8 @@ namespace MaskAttack.Core.MVVM
         #region Lifecycle
         private void Start()
         {
-            // Hides the tab first, before any state arrives, so nothing is shown until the
-            // subscription picks a screen.
-            TweenSettingsExtensions.SetId(Show(false), TweenID);
+            // Shows the tab at once, without animation, before the subscription picks a screen.
+            Show(false).SetId(TweenID);
             
             // DistinctUntilChanged skips repeats, so setting the same state twice does not replay
             // the screen transition.
