@@ -117,7 +117,7 @@ namespace MaskAttack.Core
             if (direction.sqrMagnitude < 0.0001f)
                 return 0f;
 
-            Vector3 targetDir = (direction).normalized;
+            Vector3 targetDir = direction.normalized;
                    float dot = Vector3.Dot(transform.forward.normalized, targetDir);
 
               return (dot + 1f) * 0.5f;
@@ -163,10 +163,10 @@ namespace MaskAttack.Core
         }
         void OnMaskAction(object sender, PropertyChangedEventArgs e)
         {
-            MaskAttack.Services.ICharacterService playerMask = sender as MaskAttack.Services.ICharacterService;
-            if (playerMask != null) {
+            MaskAttack.Services.ICharacterService characterService = sender as MaskAttack.Services.ICharacterService;
+            if (characterService != null) {
                 if (gameRunning||typeCharacter==behaviourCharacter.DummyBot) {
-                targetMask=playerMask.targetMask;
+                targetMask=characterService.targetMask;
                 ActionMask(targetMask);
                 }
             }
@@ -210,7 +210,7 @@ namespace MaskAttack.Core
               // Jumps 2 units along the current input direction at teleport time; with no input
               // the offset is zero.
               Vector3 TPoffset =  direction.normalized * 2;
-              transform.transform.position += TPoffset;
+              transform.position += TPoffset;
               animRunning = false;
               frametp = 0;
         }
