@@ -64,8 +64,7 @@ namespace ProjectTemplate
 
         public void ActiveScreen(string prefabResource, bool animated = true)
         {
-            var gameObject = Resources.Load<GameObject>(prefabResource);
-            ActiveScreen(gameObject, animated);
+            ActiveScreen(Resources.Load<GameObject>(prefabResource), animated);
         }
 
         public void ActiveScreen(GameObject prefab, bool animated = true)

@@ -40,9 +40,9 @@ namespace ProjectTemplate.ViewModels
                 return;
             }
             var rectTransform = screenViewModel.GetComponent<RectTransform>();
-            if(screenViewModel is INavigationScreenContent)
+            if(screenViewModel is INavigationScreenContent navigationScreenContent)
             {
-                (screenViewModel as INavigationScreenContent)?.setParentNavigationScreen(this);
+                navigationScreenContent.setParentNavigationScreen(this);
             }
             // Taken before CurrentScreen changes; the callbacks below read this field when they
             // run, not the value it holds now.
@@ -91,7 +91,6 @@ namespace ProjectTemplate.ViewModels
             {
                 var desappearSequence = DOTween.Sequence();
                 
-                var lastScreenRectTransform = LastScreen.GetComponent<RectTransform>();
                 if (animated)
                 {
                     // Appended, not joined: the hide tween only starts when the whole inner
