@@ -44,10 +44,10 @@ namespace MaskAttack.Core.UI
 
         public void HideMasks()
         {
-            foreach(GameObject tmp in m_AnimatedMasks)
-                tmp.SetActive(false);
-            for(int tmpIndex = 0; tmpIndex < m_Masks.Length; tmpIndex++)
-                m_Masks[tmpIndex].SetActive(false);
+            foreach(GameObject animatedMask in m_AnimatedMasks)
+                animatedMask.SetActive(false);
+            for(int i = 0; i < m_Masks.Length; i++)
+                m_Masks[i].SetActive(false);
         }
         public void PlayMask(int index)
         {
@@ -70,7 +70,7 @@ namespace MaskAttack.Core.UI
             m_CurrentTween = DOTween.Sequence()
                 .AppendInterval(m_DelayDuration)
                 .Append(mask.transform
-                    .DOScale(1f * scaleFactor, m_ScaleUpDuration)
+                    .DOScale(scaleFactor, m_ScaleUpDuration)
                     .SetEase(m_EaseUp))
                 .AppendInterval(m_HoldDuration)
                 .AppendCallback(() =>
