@@ -1,6 +1,5 @@
 using MaskAttack.Services;
 using UnityEngine;
-using static MaskAttack.Core.UI.CharacterAnimatorViewModel;
 namespace MaskAttack.Core.UI
 {
     /// <summary>
@@ -318,7 +317,7 @@ namespace MaskAttack.Core.UI
         {
             m_IsGameOver = false;
             m_Animator.SetBool(m_HashIsGameOver, false);
-            m_Animator.SetInteger(m_HashGameOverState, 0);
+            m_Animator.SetInteger(m_HashGameOverState, (int)GameOverAnim.None);
         }
 
         // ---------------------------
