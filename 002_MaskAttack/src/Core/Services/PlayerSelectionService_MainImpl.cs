@@ -133,7 +133,7 @@ namespace MaskAttack.Core.Services {
                 return false;
 
             for (int i = 0; i < players.Count; i++) {
-                if (!(players[i].IsReady))
+                if (!players[i].IsReady)
                     return false;
             }
 
